@@ -1,0 +1,37 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using NLog;
+
+namespace MightyViewer.Views
+{
+    /// <summary>
+    /// Interaction logic for NotificationDialog.xaml
+    /// </summary>
+    public partial class NotificationDialog
+    {
+        private static readonly ILogger Logger = LogManager.GetLogger("NotificationDialog");
+
+        public NotificationDialog()
+        {
+            ExecuteInitializeComponent();
+        }
+
+        /// <summary>
+        /// If the XAML fails to load, the error is logged under this view's name and rethrown to
+        /// the caller.
+        /// </summary>
+        private void ExecuteInitializeComponent()
+        {
+            try
+            {
+                InitializeComponent();
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e, "Error initialize NotificationDialog");
+                throw;
+            }
+        }
+    }
+}
