@@ -12,7 +12,9 @@ using MightyViewer.Persistence;
 using MightyViewer.Services;
 using MightyViewer.Utils;
 using MightyViewer.ViewModels;
+using MightyViewer.Updates;
 using MightyViewer.ViewModels.Settings;
+using MightyViewer.ViewModels.WorkstationsList;
 using MightyViewer.Views;
 using NLog;
 using Prism.Ioc;
@@ -37,6 +39,55 @@ namespace MightyViewer
         protected override Window CreateShell()
         {
             return Container.Resolve<Shell>();
+        }
+
+        /// <summary>
+        /// Registers the program's parts, then migrates the database and wraps the region manager,
+        /// so that the shell made after this gets the safe manager.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterInstance(typeof(LiteDB.ILiteDatabase), DbProvider.Get());
+            containerRegistry.RegisterSingleton<ILoggerFactory, LoggerFactory>();
+            RegisterSingleEntryRepos(containerRegistry);
+            containerRegistry.RegisterSingleton<IGroupRepository, GroupRepository>();
+            containerRegistry.RegisterSingleton<IStationsRepository, StationsRepository>();
+            CreateMigrationContext(containerRegistry);
+            containerRegistry.RegisterSingleton<IMigrationBackup, MigrationBackup>();
+            containerRegistry.RegisterSingleton<IMigrationService, MigrationService>();
+            containerRegistry.RegisterSingleton<IVersionsInfoProvider, VersionsInfoProvider>();
+            containerRegistry.RegisterSingleton<IApplicationStateKeeper, ApplicationStateKeeper>();
+            containerRegistry.RegisterSingleton<ILicenseService, LicenseService>();
+            containerRegistry.RegisterSingleton<IGroupService, GroupService>();
+            containerRegistry.RegisterSingleton<IStationsService, StationsService>();
+            containerRegistry.RegisterSingleton<IExchangeService, ExchangeService>();
+            containerRegistry.RegisterSingleton<IDialogServiceExt, DialogServiceExt>();
+            containerRegistry.RegisterSingleton<IUpdatesProvider, UpdatesProvider>();
+            containerRegistry.Register<IWorkstationsListViewSource, WorkstationsListViewSource>();
+            RegisterSettingSections(containerRegistry);
+            RegisterStationsSections(containerRegistry);
+            containerRegistry.RegisterForNavigation<DesktopsList>("DesktopsRegion");
+            containerRegistry.RegisterForNavigation<StationsManagement>("StationsManagement");
+            containerRegistry.RegisterForNavigation<Views.Settings>("SettingsRegion");
+            containerRegistry.RegisterForNavigation<RemoteScreenView>("RemoteScreenView");
+            containerRegistry.RegisterForNavigation<NotRegisteredStubView>("NotRegisteredStubView");
+            containerRegistry.RegisterDialog<NotificationDialog, NotificationDialogViewModel>("NotificationDialog");
+            _localLogger = CreateLocalLogger();
+            ProcessMigration();
+            SetSafeRegionManager(containerRegistry);
+        }
+
+        /// <summary>
+        /// Without a usable licence the settings open at the licence section.
+        /// </summary>
+        protected override void OnInitialized()
+        {
+            base.OnInitialized();
+            if (!CheckLicense())
+            {
+                Container.Resolve<IRegionManager>().RequestNavigate("ShellTabs", "SettingsRegion",
+                    new NavigationParameters { { "SectionName", "License Key" } });
+            }
         }
 
         #endregion

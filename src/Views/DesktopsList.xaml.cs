@@ -68,6 +68,11 @@ namespace MightyViewer.Views
             }
         }
         
+        private void OnWorkspaceSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ViewModel.MaxScale = (int)WorkspaceRegionBorder.ActualWidth;
+        }
+
         /// <summary>
         /// Handles clicks on the station menu button template: it selects the row and opens the
         /// button's context menu anchored to the button.

@@ -59,12 +59,12 @@ namespace MightyViewer.Views
             if (_firstLoad)
             {
                 _firstLoad = false;
-                DesktopControl.SetLogger(ViewModel.Logger);
+                DesktopControl.SetLogger(ViewModel.LocalLogger);
             }
 
-            // Clipboard sharing follows AllowInput while the screen is shown and is switched off
+            // Clipboard sharing follows !IgnoreInput while the screen is shown and is switched off
             // in OnUnloaded.
-            ViewModel.ClipboardEnabled = ViewModel.AllowInput;
+            ViewModel.ClipboardEnabled = !ViewModel.IgnoreInput;
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)

@@ -1,6 +1,4 @@
-using Microsoft.Xaml.Behaviors;
 using MightyViewer.ViewModels;
-using MightyViewer.Views.Behaviors;
 using NLog;
 using System;
 using System.Windows;

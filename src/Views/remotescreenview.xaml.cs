@@ -36,7 +36,7 @@ namespace MightyViewer.Views
         {
             ExecuteInitializeComponent();
             // subscribe to IsFileTransferAvailable property value changed
-            _descriptor = DependencyPropertyDescriptor.FromProperty(RemoteDesktopControl.IsFileTransferAvailableProperty, typeof(RemoteScreen));
+            _descriptor = DependencyPropertyDescriptor.FromProperty(RemoteDesktopControl.IsFileTransferAvailableProperty, typeof(GlavSoft.UI.WPF.Controls.RemoteScreen));
             // The descriptor is kept in a field so that Dispose can remove this same handler.
             _descriptor.AddValueChanged(DesktopControl, DesktopControlChanged);
             // Hands the control's Ctrl+Alt+Del sender to the view model. The ViewModel property

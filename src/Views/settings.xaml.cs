@@ -5,7 +5,6 @@ using Microsoft.Win32;
 using NLog;
 using GlavSoft.UI.WPF;
 using GlavSoft.UI.WPF.Controls;
-using GlavSoft.UI.WPF.Helpers;
 using GlavSoft.UI.WPF.MVVM;
 using MightyViewer.ViewModels;
 using MightyViewer.ViewModels.Settings;
@@ -61,5 +60,11 @@ public partial class Settings
             return _isShownAttentionMsg;
         }
         return true;
+    }
+
+    // Click comes before Command, so a box just checked is confirmed first and may be unchecked.
+    private void OnDiagnosticClick(object sender, RoutedEventArgs e)
+    {
+        if (sender is CheckBox { IsChecked: true, DataContext: CommonSettingsSectionViewModel vm } cb) vm.DiagnosticCheckedCommand.Execute(cb);
     }
 }

@@ -36,7 +36,7 @@ public partial class Shell : ShellBase
     {
         var licInfo = _licenseService.LicenseInfo;
 
-        if (!licInfo.IsTrial)
+        if (!licInfo.IsInTrial)
         {
             return;
         }

@@ -1,7 +1,6 @@
 using GlavSoft.RemoteCoreSDK.Viewer;
 using GlavSoft.RemoteCoreSDK.Viewer.Data;
 using GlavSoft.UI.WPF.Data;
-using MightyViewer.Extensions;
 using MightyViewer.Log;
 using MightyViewer.Models;
 using Prism.Commands;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using GlavSoft.RemoteCoreSDK.Viewer.Data;
 using GlavSoft.UI.WPF.Data;
 using MightyViewer.Data;
-using MightyViewer.Extensions;
 using MightyViewer.Log;
 using MightyViewer.Models;
 using MightyViewer.ViewModels.DesktopsList;
@@ -37,7 +36,7 @@ public class WorkstationsPanelItem : BindableBase, IOrderedItem<WorkstationsPane
 
         // The command is only enabled while connected, and re-evaluates whenever ConnectionState
         // is raised.
-        ShowRemoteScreenCommand = new DelegateCommand(ExecuteShowScreen, () => ConnectionState == ViewerState.Connected)
+        ShowRemoteScreenCommand = new DelegateCommand(ExecuteShowScreen, () => ConnectionState == ViewerState.ConnectionEstablished)
                                                          .ObservesProperty(() => ConnectionState);
     }
 

@@ -1,0 +1,7 @@
+namespace MightyViewer.Log
+{
+    public enum DiagnosticModeLevel
+    {
+        Normal
+    }
+}
