@@ -51,8 +51,8 @@ namespace MightyViewer.Migration
                     _backup.CreateBackupDatabase();
                 }
 
-                _context.Database.GetCollection<Station>("stations").EnsureIndex(s => s.GroupId);
-                _context.Database.GetCollection<Group>("groups").EnsureIndex(g => g.Name);
+                _context.Database.GetCollection<Station>(StationsRepository.CollectionName).EnsureIndex(s => s.GroupId);
+                _context.Database.GetCollection<Group>(GroupRepository.CollectionName).EnsureIndex(g => g.Name);
 
                 versionData.Version = currentVersion;
                 versionData.InstallDate ??= DateTime.Now;

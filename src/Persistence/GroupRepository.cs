@@ -16,11 +16,12 @@ namespace MightyViewer.Persistence
 
     public class GroupRepository : IGroupRepository
     {
+        public const string CollectionName = "groups";
         private readonly ILiteCollection<Group> _groups;
 
         public GroupRepository(ILiteDatabase database)
         {
-            _groups = database.GetCollection<Group>("groups");
+            _groups = database.GetCollection<Group>(CollectionName);
         }
 
         public IEnumerable<Group> GetAll() => _groups.FindAll().ToList();

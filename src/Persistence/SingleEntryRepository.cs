@@ -20,7 +20,6 @@ namespace MightyViewer.Persistence
         private static readonly BsonValue EntryId = new(1);
         private readonly ILiteCollection<T> _collection;
         private T _cached;
-        private bool _isCached;
 
         public SingleEntryRepository(ILiteDatabase database)
         {
@@ -32,9 +31,8 @@ namespace MightyViewer.Persistence
         /// </summary>
         public T GetData(bool forced = false)
         {
-            if (_isCached && !forced) return _cached;
+            if (_cached != null && !forced) return _cached;
             _cached = _collection.FindById(EntryId) ?? new T();
-            _isCached = true;
             return _cached;
         }
 
@@ -42,12 +40,10 @@ namespace MightyViewer.Persistence
         {
             _collection.Upsert(EntryId, data);
             _cached = data;
-            _isCached = true;
         }
 
         public void ResetCache()
         {
-            _isCached = false;
             _cached = default;
         }
     }

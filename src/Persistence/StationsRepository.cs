@@ -18,11 +18,12 @@ namespace MightyViewer.Persistence
 
     public class StationsRepository : IStationsRepository
     {
+        public const string CollectionName = "stations";
         private readonly ILiteCollection<Station> _stations;
 
         public StationsRepository(ILiteDatabase database)
         {
-            _stations = database.GetCollection<Station>("stations");
+            _stations = database.GetCollection<Station>(CollectionName);
         }
 
         public List<Station> GetAll() => _stations.FindAll().ToList();

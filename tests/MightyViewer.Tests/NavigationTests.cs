@@ -24,9 +24,7 @@ public class NavigationTests
     private SafeRegionManager CreateSafeRegionManager(DateTime installDate)
     {
         new SingleEntryRepository<VersionData>(_app.Db).UpdateData(new VersionData { InstallDate = installDate });
-        var licenseService = new LicenseService(new SingleEntryRepository<VersionData>(_app.Db),
-            new SingleEntryRepository<LicenseString>(_app.Db), _app.Logs);
-        return new SafeRegionManager(_regionManager, licenseService, _app.Logs);
+        return new SafeRegionManager(_regionManager, CreateLicenseService(), _app.Logs);
     }
 
     [Fact]
