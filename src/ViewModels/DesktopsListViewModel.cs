@@ -65,6 +65,7 @@ namespace MightyViewer.ViewModels
 
             View = new ListCollectionView(_screens) { IsLiveSorting = true, IsLiveGrouping = true };
             View.SortDescriptions.Add(new SortDescription("Group.Order", ListSortDirection.Ascending));
+            View.SortDescriptions.Add(new SortDescription("Group.Id", ListSortDirection.Ascending));
             View.SortDescriptions.Add(new SortDescription(nameof(MonitoringScreenViewModel.Order), ListSortDirection.Ascending));
             UpdateGrouping();
         }

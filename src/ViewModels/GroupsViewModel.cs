@@ -32,7 +32,8 @@ public class GroupsViewModel : BindableBase, IStationsTabSection
             .DisposeMany()
             .Bind(out _groups)
             .Subscribe();
-        AddGroupCommand = new DelegateCommand(AddGroup);
+        AddGroupCommand = new DelegateCommand(AddGroup, () => !string.IsNullOrWhiteSpace(NewGroupName))
+            .ObservesProperty(() => NewGroupName);
         EditGroupCommand = new DelegateCommand<ManagingGroupItem>(EditGroup);
         SaveGroupCommand = new DelegateCommand(SaveGroup);
         RemoveGroupCommand = new DelegateCommand<ManagingGroupItem>(item => _groupService.RemoveGroup(item.Id));

@@ -19,9 +19,14 @@ public class GroupAndStationTests
     }
 
     [Fact]
-    public void GroupIsCreatedAndListed_SameNameInOtherCaseIsRefused()
+    public void GroupIsCreatedAndListed_BlankOrSameNameInOtherCaseIsRefused()
     {
-        var groups = new GroupsViewModel(_app.Groups) { NewGroupName = "Office" };
+        var groups = new GroupsViewModel(_app.Groups);
+        Assert.False(groups.AddGroupCommand.CanExecute(null));
+        groups.NewGroupName = " ";
+        Assert.False(groups.AddGroupCommand.CanExecute(null));
+        groups.NewGroupName = "Office";
+        Assert.True(groups.AddGroupCommand.CanExecute(null));
 
         groups.AddGroupCommand.Execute(null);
         groups.NewGroupName = "OFFICE";
