@@ -16,6 +16,7 @@ namespace MightyViewer.Services
         readonly SourceCache<Group, int> _groupsCache;
         private readonly IAppLogger _localLogger;
         private readonly ObservableCollectionExtended<GroupModel> _groupModels = new();
+        private int _lastOrder = -1;
 
         public GroupService(IGroupRepository groupRepository, ILoggerFactory loggerFactory)
         {
@@ -53,11 +54,12 @@ namespace MightyViewer.Services
         {
             if (_groupModels is null || _groupModels.Count == 0)
             {
-                return 0;
+                return ++_lastOrder;
             }
 
-            // Transform runs before Bind, so a newly added group is not in the list yet; an
-            // already present id keeps its order.
+            // Transform runs before Bind, so the groups of one change set are not in the list yet:
+            // each new one also goes after the order given last. An already present id keeps its
+            // order.
             var identical = _groupModels.FirstOrDefault(model => model.Id == group.Id);
 
             if (identical is not null)
@@ -69,12 +71,12 @@ namespace MightyViewer.Services
 
             if (!knownModels.Any())
             {
-                return 0;
+                return ++_lastOrder;
             }
 
             // New models go after the highest known order; int.MaxValue entries are ignored.
             // Orders 0, 1, 5 and MaxValue give 6.
-            return knownModels.Max(groupModel => groupModel.Order) + 1;
+            return _lastOrder = Math.Max(knownModels.Max(groupModel => groupModel.Order), _lastOrder) + 1;
         }
 
         public IObservable<IChangeSet<GroupModel, int>> ObservableGroupModels { get; }

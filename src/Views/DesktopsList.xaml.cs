@@ -40,6 +40,7 @@ namespace MightyViewer.Views
             {
                 InitializeComponent();
                 Loaded += OnLoaded;
+                Unloaded += OnUnloaded;
             }
             catch (Exception ex)
             {
@@ -68,6 +69,17 @@ namespace MightyViewer.Views
             }
         }
         
+        /// <summary>
+        /// Releases what OnLoaded subscribed, so that a reload does not stack a second handler.
+        /// </summary>
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is DesktopsListViewModel vm)
+            {
+                vm.MaxScaleChanged -= RefillScreensInRowMenuPanel;
+            }
+        }
+
         private void OnWorkspaceSizeChanged(object sender, SizeChangedEventArgs e)
         {
             ViewModel.MaxScale = (int)WorkspaceRegionBorder.ActualWidth;

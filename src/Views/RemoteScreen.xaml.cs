@@ -32,6 +32,7 @@ namespace MightyViewer.Views
         #endregion
 
         private bool _firstLoad = true;
+        private readonly System.ComponentModel.DependencyPropertyDescriptor _descriptor;
 
         public RemoteScreen()
         {
@@ -41,12 +42,13 @@ namespace MightyViewer.Views
             GotFocus += (_,__) => TryFocusRdc();
 
             //binding IsFileTransferAvailable в RDC не работает
-            var descriptor = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(
+            _descriptor = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(
                 RemoteDesktopControl.IsFileTransferAvailableProperty,
                 typeof(GlavSoft.UI.WPF.Controls.RemoteScreen));
             // Pushes every change of IsFileTransferAvailable from the control into the view model
-            // by hand, since a binding on it does not update.
-            descriptor.AddValueChanged(DesktopControl, (_,__) => ViewModel.IsFileTransferAvailable = DesktopControl.IsFileTransferAvailable);
+            // by hand, since a binding on it does not update. The handler is released on Unloaded,
+            // since the descriptor's table would keep this view alive, and taken up again on Loaded.
+            _descriptor.AddValueChanged(DesktopControl, DesktopControlChanged);
 
             Loaded += OnLoaded;
             Unloaded += OnUnloaded;
@@ -61,6 +63,10 @@ namespace MightyViewer.Views
                 _firstLoad = false;
                 DesktopControl.SetLogger(ViewModel.LocalLogger);
             }
+            else
+            {
+                _descriptor.AddValueChanged(DesktopControl, DesktopControlChanged);
+            }
 
             // Clipboard sharing follows !IgnoreInput while the screen is shown and is switched off
             // in OnUnloaded.
@@ -70,6 +76,12 @@ namespace MightyViewer.Views
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             ViewModel.ClipboardEnabled = false;
+            _descriptor.RemoveValueChanged(DesktopControl, DesktopControlChanged);
+        }
+
+        private void DesktopControlChanged(object sender, EventArgs e)
+        {
+            ViewModel.IsFileTransferAvailable = DesktopControl.IsFileTransferAvailable;
         }
 
         protected override void OnInitialized(EventArgs e)

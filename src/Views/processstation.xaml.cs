@@ -11,6 +11,8 @@ namespace MightyViewer.Views
     /// </summary>
     public partial class ProcessStation
     {
+        private ProcessStationViewModelBase _viewModel;
+
         /// <summary>
         /// Bindable properties that let the host fill in this form: the command to run, its title,
         /// the header and two brushes. Each one defaults to null until it is bound or set.
@@ -65,16 +67,24 @@ namespace MightyViewer.Views
             InitializeComponent();
             // The view model is read only on Loaded, not here in the constructor.
             Loaded += OnProcessStationLoaded;
+            Unloaded += OnProcessStationUnloaded;
         }
 
         /// <summary>
         /// DataContext must be a ProcessStationViewModelBase by now, or this cast throws. The
-        /// address box gets focus as soon as the view shows.
+        /// address box gets focus as soon as the view shows. The view model's FocusRequested is
+        /// followed while the view is loaded, and released on Unloaded.
         /// </summary>
         private void OnProcessStationLoaded(object _, RoutedEventArgs _1)
         {
-            ((ProcessStationViewModelBase)DataContext).FocusRequested += VmOnFocusRequested;
+            _viewModel = (ProcessStationViewModelBase)DataContext;
+            _viewModel.FocusRequested += VmOnFocusRequested;
             HostAddressBox.Focus();
+        }
+
+        private void OnProcessStationUnloaded(object _, RoutedEventArgs _1)
+        {
+            _viewModel.FocusRequested -= VmOnFocusRequested;
         }
 
         /// <summary>

@@ -250,15 +250,14 @@ namespace MightyViewer.ViewModels.Settings
                 // rest, and files already imported stay imported.
                 foreach (var fileName in fileNames)
                 {
-                    // The extension match is case-sensitive: a file named ".JSON" or ".VNC"
-                    // matches neither branch and is skipped without notice.
-                    if (Path.GetExtension(fileName) == ".json")
+                    // The extension match ignores case, as the dialog's filter does.
+                    if (string.Equals(Path.GetExtension(fileName), ".json", StringComparison.OrdinalIgnoreCase))
                     {
                         var json = File.ReadAllText(fileName).Trim();
                         _exchangeService.Import(json);
                     }
 
-                    if (Path.GetExtension(fileName) == ".vnc")
+                    if (string.Equals(Path.GetExtension(fileName), ".vnc", StringComparison.OrdinalIgnoreCase))
                     {
                         _exchangeService.ImportVNC(fileName);
                     }

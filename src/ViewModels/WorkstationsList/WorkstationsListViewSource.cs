@@ -118,10 +118,10 @@ internal class WorkstationsListViewSource : IWorkstationsListViewSource, IDropTa
         }
         else
         {
-            // The zero group collects stations with no group id; any other group matches on its
-            // own id.
+            // The zero group collects stations whose group id is null or matches no known group;
+            // any other group matches on its own id.
             var hasInvisibleItems = Items
-                .Where(item => group.NoGroup ? item.GroupId == null : item.GroupId == group.Id)
+                .Where(item => group.NoGroup ? GetGroup(item.GroupId).NoGroup : item.GroupId == group.Id)
                 .Any(item => item.IsShown == false);
 
             group.SetGroupVisualShownState(!hasInvisibleItems);
@@ -135,7 +135,7 @@ internal class WorkstationsListViewSource : IWorkstationsListViewSource, IDropTa
     private void OnGroupIsShownChanged(PropertyValue<WorkstationsPanelGroupItem, bool> update)
     {
         var sender = update.Sender;
-        foreach (var item in sender.NoGroup ? Items.Where(item => item.GroupId == null) : Items.Where(item => item.GroupId == sender.Id))
+        foreach (var item in sender.NoGroup ? Items.Where(item => GetGroup(item.GroupId).NoGroup) : Items.Where(item => item.GroupId == sender.Id))
         {
             item.IsShown = update.Value;
         }

@@ -122,7 +122,7 @@ namespace MightyViewer.ViewModels.WorkstationsList
         {
             if (Id < 0)
             {
-                return int.MaxValue;
+                return obj is WorkstationsPanelGroupItem { Id: < 0 } ? 0 : int.MaxValue;
             }
 
             if (obj is WorkstationsPanelGroupItem item && item.Id >= 0)
