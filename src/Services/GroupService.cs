@@ -74,8 +74,9 @@ namespace MightyViewer.Services
                 return ++_lastOrder;
             }
 
-            // New models go after the highest known order; int.MaxValue entries are ignored.
-            // Orders 0, 1, 5 and MaxValue give 6.
+            // New models go after the highest known order, or after the order given last if that
+            // is higher; int.MaxValue entries are ignored. Orders 0, 1, 5 and MaxValue give 6 when
+            // no higher order was given before.
             return _lastOrder = Math.Max(knownModels.Max(groupModel => groupModel.Order), _lastOrder) + 1;
         }
 
