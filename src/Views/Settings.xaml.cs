@@ -24,7 +24,7 @@ public partial class Settings
         
         // Only the common settings section raises DiagnosticModeChecked. If that section is
         // absent, no warning is wired.
-        if (DataContext is SettingsViewModel && ((SettingsViewModel)DataContext).Sections.FirstOrDefault(model => model is CommonSettingsSectionViewModel) is CommonSettingsSectionViewModel vm)
+        if (DataContext is SettingsViewModel settingsViewModel && settingsViewModel.Sections.FirstOrDefault(model => model is CommonSettingsSectionViewModel) is CommonSettingsSectionViewModel vm)
         {
             vm.DiagnosticModeChecked += ShowDiagnosticModeDialog;
         }

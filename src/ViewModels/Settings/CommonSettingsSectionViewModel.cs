@@ -39,7 +39,7 @@ namespace MightyViewer.ViewModels.Settings
 
         private readonly IExchangeService _exchangeService;
         private readonly IDialogServiceExt _dialogService;
-        private readonly IMigrationBackup _backupServiceService;
+        private readonly IMigrationBackup _backupService;
 
         private static readonly NLog.ILogger Logger = NLog.LogManager.GetLogger(nameof(CommonSettingsSectionViewModel));
 		
@@ -62,7 +62,7 @@ namespace MightyViewer.ViewModels.Settings
             ImportStationsCommand = new DelegateCommand<object>(DoImportStations);
             ResetStationsCommand = new DelegateCommand<object>(DoResetStations);
 
-            _backupServiceService = backupService;
+            _backupService = backupService;
         }
         
         public string ExportStations => MightyViewer.Properties.Resources.ExportStations;
@@ -201,8 +201,8 @@ namespace MightyViewer.ViewModels.Settings
                     fd.FileName = "MightyViewerStations";
                     fd.Filter = "JSON files (.json)|*.json";
                 });
-                var isFileRetrieved = result.Item1;
-                var fileName = result.Item2;
+                var isFileRetrieved = result.success;
+                var fileName = result.file;
 
                 if (!isFileRetrieved) return;
                 // Exports always leave passwords out of the file.
@@ -237,14 +237,14 @@ namespace MightyViewer.ViewModels.Settings
                     fd.DefaultExt = ".json";
                     fd.Filter = "JSON files|*.json|VNC files|*.vnc";
                 });
-                var isFilesRetrieved = result.Item1;
-                var fileNames = result.Item2;
+                var isFilesRetrieved = result.success;
+                var fileNames = result.files;
 
                 if (!isFilesRetrieved) return;
 
                 // The backup is taken after the user picks files and before any import, so a
                 // failure partway through still has the earlier database saved.
-                isDbBackupCreated = _backupServiceService.CreateBackupDatabase();
+                isDbBackupCreated = _backupService.CreateBackupDatabase();
 
                 // Files are imported one at a time in selection order; an exception stops the
                 // rest, and files already imported stay imported.
@@ -266,7 +266,7 @@ namespace MightyViewer.ViewModels.Settings
                 if (isDbBackupCreated)
                 {
                     ShowDialog("Successful import of stations to database", "Import stations",
-                        $"The previous database has been saved at: {_backupServiceService.BackupsFolderPath}");
+                        $"The previous database has been saved at: {_backupService.BackupsFolderPath}");
                 }
                 else
                 {
@@ -285,7 +285,7 @@ namespace MightyViewer.ViewModels.Settings
                 if (isDbBackupCreated)
                 {
                     ShowDialog(message, "Error importing station list",
-                        $"The previous database has been saved at: {_backupServiceService.BackupsFolderPath}");
+                        $"The previous database has been saved at: {_backupService.BackupsFolderPath}");
                 }
                 else
                 {
