@@ -96,9 +96,9 @@ namespace MightyViewer.Views
                 return;
             }
             // сделать ListBoxItem выделенным
-            if (button.Tag is System.Windows.Controls.ListBoxItem s)
+            if (button.Tag is System.Windows.Controls.ListBoxItem listBoxItem)
             {
-                s.IsSelected = true;
+                listBoxItem.IsSelected = true;
             }
             var contextMenu = button.ContextMenu;
             if (contextMenu == null)
@@ -118,16 +118,16 @@ namespace MightyViewer.Views
                 return;
             }
             // сделать ListBoxItem выделенным
-            if (block.Tag is not System.Windows.Controls.ListBoxItem s)
+            if (block.Tag is not System.Windows.Controls.ListBoxItem listBoxItem)
             {
                 return;
             }
 
             // Selects the row under the clicked block and leaves a row that is already selected as
             // is.
-            if (!s.IsSelected)
+            if (!listBoxItem.IsSelected)
             {
-                s.IsSelected = true;
+                listBoxItem.IsSelected = true;
             }
         }
         
@@ -182,8 +182,7 @@ namespace MightyViewer.Views
             desktopsList.CurrentScreenNumber = selectedScreen;
             
             var screenCount = selectedScreen.Id;
-            var factor = 0;
-            var width = desktopsList.MaxScale - factor - 16;
+            var width = desktopsList.MaxScale - 16;
             if (desktopsList.ViewModel.GroupsDisplay)
             {
                 width -= 12;
@@ -206,8 +205,7 @@ namespace MightyViewer.Views
             var newScreensInRow = new List<ScreenNumber>();
             for (var index = 1; index < maxScale / 200; index++)
             {
-                var i = index;
-                newScreensInRow.Add(new ScreenNumber {Id = i});
+                newScreensInRow.Add(new ScreenNumber {Id = index});
             }
 
             // A new list is assigned rather than the old one changed, so the property sees a new

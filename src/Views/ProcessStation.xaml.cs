@@ -75,14 +75,14 @@ namespace MightyViewer.Views
         /// address box gets focus as soon as the view shows. The view model's FocusRequested is
         /// followed while the view is loaded, and released on Unloaded.
         /// </summary>
-        private void OnProcessStationLoaded(object _, RoutedEventArgs _1)
+        private void OnProcessStationLoaded(object sender, RoutedEventArgs e)
         {
             _viewModel = (ProcessStationViewModelBase)DataContext;
             _viewModel.FocusRequested += VmOnFocusRequested;
             HostAddressBox.Focus();
         }
 
-        private void OnProcessStationUnloaded(object _, RoutedEventArgs _1)
+        private void OnProcessStationUnloaded(object sender, RoutedEventArgs e)
         {
             _viewModel.FocusRequested -= VmOnFocusRequested;
         }

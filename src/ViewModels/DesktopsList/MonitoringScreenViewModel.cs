@@ -101,7 +101,7 @@ namespace MightyViewer.ViewModels.DesktopsList
 
         public ICommand ShowRemoteScreenCommand { get; }
 
-        private void OnModelPropertyChanged(object c, PropertyChangedEventArgs e)
+        private void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             RaisePropertyChanged(e.PropertyName);
         }
@@ -115,13 +115,13 @@ namespace MightyViewer.ViewModels.DesktopsList
                 NavigationCallback = rm =>
                 {
                     var uri = new Uri("StationsManagement", UriKind.Relative);
-                    var e = new NavigationParameters
+                    var parameters = new NavigationParameters
                     {
                         { "SectionName", "EditStation" },
                         { "Station", _stationModel.Data },
                         { "StationId", _stationModel.Id }
                     };
-                    rm.RequestNavigate("ShellTabs", uri, e);
+                    rm.RequestNavigate("ShellTabs", uri, parameters);
                 }
             };
 
@@ -136,12 +136,12 @@ namespace MightyViewer.ViewModels.DesktopsList
                 Command = nameof(ShowRemoteScreenCommand),
                 NavigationCallback = rm =>
                 {
-                    var e = new NavigationParameters
+                    var parameters = new NavigationParameters
                     {
                         { "StationId", _stationModel.Id },
                         { "Fullscreen", fullscreen },
                     };
-                    rm.RequestNavigate("ShellTabs", "RemoteScreenView", e);
+                    rm.RequestNavigate("ShellTabs", "RemoteScreenView", parameters);
                 }
             };
 

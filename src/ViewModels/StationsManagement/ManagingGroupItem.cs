@@ -33,7 +33,7 @@ public class ManagingGroupItem : BindableBase, IDisposable
         Group.PropertyChanged -= OnDataPropertyChanged;
     }
 
-    private void OnDataPropertyChanged(object c, PropertyChangedEventArgs args)
+    private void OnDataPropertyChanged(object sender, PropertyChangedEventArgs args)
     {
         RaisePropertyChanged(args.PropertyName);
     }

@@ -101,7 +101,7 @@ public class WorkstationsPanelItem : BindableBase, IOrderedItem<WorkstationsPane
         SetProperty(ref _group, group, nameof(SetGroup));
     }
 
-    private void OnModelPropertyChanged(object c, PropertyChangedEventArgs e)
+    private void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         switch (e.PropertyName)
         {
