@@ -1,6 +1,6 @@
 using NLog;
 
-namespace MightyViewer.Src.Views;
+namespace MightyViewer.Views;
 
 public partial class TestPage
 {
